@@ -22,7 +22,7 @@ namespace UnityEngine
         {
             Time.deltaTime = seconds * Time.timeScale;
             while (loads.Count > 0) Load(loads.Dequeue());
-            var live = objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Behaviour>().ToList();
+            var live = Live(objects).OfType<Behaviour>().ToList();
             foreach (var b in live.Where(b => !b.started))
                 if (Runs(b)) { b.started = true; Send(b, "Start"); }
             foreach (var b in live)
@@ -76,6 +76,12 @@ namespace UnityEngine
         internal static IEnumerable<GameObject> Tree(GameObject o)
         {
             return new[] { o }.Concat(o.transform.children.SelectMany(c => Tree(c.gameObject)));
+        }
+
+        // The components of those objects that are active in the hierarchy.
+        internal static IEnumerable<Component> Live(IEnumerable<GameObject> gameObjects)
+        {
+            return gameObjects.Where(o => o.activeInHierarchy).SelectMany(o => o.components);
         }
 
         internal static void Send(Component c, string method, object value = null)
@@ -167,7 +173,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Engine.objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<T>().ToArray();
+            return Engine.Live(Engine.objects).OfType<T>().ToArray();
         }
     }
 
@@ -192,11 +198,11 @@ namespace UnityEngine
         {
             if (value == active) return;
             if (!value)
-                foreach (var b in Engine.Tree(this).Where(o => o.activeInHierarchy).SelectMany(o => o.components).OfType<Behaviour>().ToList())
+                foreach (var b in Engine.Live(Engine.Tree(this)).OfType<Behaviour>().ToList())
                     if (b.enabled && b.awoken) Engine.Send(b, "OnDisable");
             active = value;
             if (value)
-                foreach (var c in Engine.Tree(this).Where(o => o.activeInHierarchy).SelectMany(o => o.components).ToList()) Engine.Wake(c);
+                foreach (var c in Engine.Live(Engine.Tree(this)).ToList()) Engine.Wake(c);
         }
 
         public T AddComponent<T>() where T : Component, new()
