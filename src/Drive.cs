@@ -90,8 +90,8 @@ public class Drive : MonoBehaviour
 
     public void BumpCar()
     {
-        // Not clamped, so a bump can push speed below MinSpeed or below zero.
-        CurrentSpeed -= BumpSpeedReduction;
+        // A bump slows the car down to MinSpeed at most, as braking does.
+        CurrentSpeed = Mathf.Max(CurrentSpeed - BumpSpeedReduction, MinSpeed);
         CarCollideSound.Play();
         // Invoke finds these methods by name; renaming them stops the calls without an error.
         Invoke("RemoveBumping", 1f);

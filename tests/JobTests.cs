@@ -97,16 +97,18 @@ public class JobTests
     }
 
     [Fact]
-    public void ARightBumpBlocksRightSlowsTheCarThenHoots()
+    public void ARightBumpBlocksRightSlowsTheCarNoLowerThanMinSpeedThenHoots()
     {
         Play();
         var drive = Drive.Instance;
         var bump = GameObject.Find("RightBump");
-        var speed = drive.CurrentSpeed;
+        drive.CurrentSpeed = 60;
         bump.SendMessage("OnTriggerEnter", new Collider());
         Assert.True(drive.blockRightMovement && drive.Bumping && drive.CarCollideSound.isPlaying);
         Assert.False(drive.blockLeftMovement);
-        Assert.Equal(speed - drive.BumpSpeedReduction, drive.CurrentSpeed);
+        Assert.Equal(60 - drive.BumpSpeedReduction, drive.CurrentSpeed);
+        bump.SendMessage("OnTriggerEnter", new Collider());
+        Assert.Equal(drive.MinSpeed, drive.CurrentSpeed);
         Frames(1.1f);
         Assert.False(drive.Bumping);
         Assert.True(drive.CarHootSound.isPlaying);
