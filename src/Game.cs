@@ -41,7 +41,7 @@ public class Game : MonoBehaviour
     public Text GearText;
     public Text GearRatioText;
     public Text RPMText;
-    private readonly Queue damageTextQueue = new Queue();
+    private readonly Queue scoreTextQueue = new Queue();
 
 
     public GameObject Menu;
@@ -123,7 +123,7 @@ public class Game : MonoBehaviour
 
         TotalScore += ScorePerPass; //Add to score
         ScoreText.text = string.Format("{0}", TotalScore);
-        damageTextQueue.Enqueue(string.Format("+{0}", ScorePerPass));
+        scoreTextQueue.Enqueue(string.Format("+{0}", ScorePerPass));
     }
 
     #region currentDrive Properties
@@ -193,13 +193,13 @@ public class Game : MonoBehaviour
 
     private void ShowScore()
     {
-        if (damageTextQueue.Count > 0)
+        if (scoreTextQueue.Count > 0)
         {
             var textgo = Instantiate(ScoreTextPrefab);
 
             textgo.transform.parent = ScoreTextParent.transform;
             textgo.transform.localPosition = Vector3.zero;
-            var s = (string) damageTextQueue.Dequeue();
+            var s = (string) scoreTextQueue.Dequeue();
 
             textgo.GetComponentInChildren<Text>().text = s;
 
