@@ -162,7 +162,7 @@ public class Drive : MonoBehaviour
         if (BrakeDown)
         {
             // At or below MinSpeed, braking snaps speed back to MinSpeed.
-            CurrentSpeed = (CurrentSpeed <= MinSpeed) ? CurrentSpeed = MinSpeed : CurrentSpeed -= BrakeMod * (Time.deltaTime * AccMod);
+            CurrentSpeed = (CurrentSpeed <= MinSpeed) ? MinSpeed : CurrentSpeed - BrakeMod * (Time.deltaTime * AccMod);
             AccelInput = 0f;
         }
         else if (AccDown)
@@ -170,14 +170,14 @@ public class Drive : MonoBehaviour
             AccelInput = 1f;
             // The rate scales with the gear ratio, so first gear (4.35) gains speed 4.35 times
             // faster than fifth (1.0).
-            CurrentSpeed = (CurrentSpeed >= MaxSpeed) ? CurrentSpeed = MaxSpeed : CurrentSpeed += GearRatios[CurrentGear] * (Time.deltaTime * AccMod);
+            CurrentSpeed = (CurrentSpeed >= MaxSpeed) ? MaxSpeed : CurrentSpeed + GearRatios[CurrentGear] * (Time.deltaTime * AccMod);
         }
         else
         {
             AccelInput = 0f;
             // At or below MinSpeed, coasting leaves speed unchanged, and with CoastSpeedReduce at
             // 0 it never slows.
-            CurrentSpeed = (CurrentSpeed <= MinSpeed) ? CurrentSpeed = CurrentSpeed : CurrentSpeed -= (CoastSpeedReduce * (Time.deltaTime * AccMod));
+            CurrentSpeed = (CurrentSpeed <= MinSpeed) ? CurrentSpeed : CurrentSpeed - (CoastSpeedReduce * (Time.deltaTime * AccMod));
         }
 
         // Shifts at most one gear per frame. ChangeSpeeds[last] is never an up-shift threshold.
@@ -248,7 +248,7 @@ public class Drive : MonoBehaviour
         float f = (1f/GearRatios.Length);
         // Each gear covers a fifth of m_Topspeed (200), so gear 0 spans speeds 0 to 40.
         var targetGearFactor = Mathf.InverseLerp(f*CurrentGear, f*(CurrentGear + 1), Mathf.Abs(CurrentSpeed / m_Topspeed));
-        this.m_GearFactor = Mathf.Lerp(this.m_GearFactor, targetGearFactor, Time.deltaTime*5f);
+        m_GearFactor = Mathf.Lerp(m_GearFactor, targetGearFactor, Time.deltaTime*5f);
     }
 
 
