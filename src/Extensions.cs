@@ -38,7 +38,7 @@ public static class Extensions
 		// Position is set in world space, but rotation and scale are set in local space.
 		trans.position = Vector3.zero; 
 		trans.localRotation = Quaternion.identity; 
-		trans.localScale = new Vector3(1f, 1, 1f);
+		trans.localScale = Vector3.one;
 	}
 
     public static string SpaceBeforeCapitals(this string value)
